@@ -1,0 +1,24 @@
+namespace UnityEngine.UI.Extensions {
+	[AddComponentMenu("UI/Extensions/Primitives/UI Polygon")]
+	public class UIPolygon : MaskableGraphic {
+		public Vector2[] lala;
+		protected override void OnPopulateMesh(Mesh m) {
+			var vh = new System.Collections.Generic.List<UIVertex>();
+			Color32 color32 = color;
+			if(lala.Length > 0){
+
+				using (var vh2 = new VertexHelper()) {
+			        // Each inner point makes a triangle with its neighbours; fewer than three
+			        // points add nothing and leave m untouched.
+			        for (int c = 1; c < lala.Length - 1; c++) {		        
+			            vh2.AddVert(lala[c-1], color32, lala[c]);
+						vh2.AddVert(lala[c], color32, lala[c+1]);
+						vh2.AddVert(lala[c+1], color32, lala[c-1]);
+						vh2.AddTriangle(c-1,c,c+1);
+						vh2.FillMesh(m);
+			        }
+				} 
+		    }
+		}
+	}
+}
