@@ -46,8 +46,8 @@ public struct myJobs : IJobParallelFor
             }            
             return;
         }
-        // After the last keyframe, the last value is held.
-        if(_curFrame > _myFrame[_myFrame.Length - 1])
+        // At or after the last keyframe, the last value is held.
+        if(_curFrame >= _myFrame[_myFrame.Length - 1])
         {
             if(!_isFloat)
             {
@@ -68,8 +68,7 @@ public struct myJobs : IJobParallelFor
         }
         if(_curFrame >= _myFrame[0] && _curFrame <= _myFrame[_myFrame.Length - 1])
         {
-            // Looks for _myFrame[ixI] <= _curFrame < _myFrame[ixI+1]. When _curFrame equals the
-            // last frame, no segment matches and the outputs are left as they were.
+            // Looks for _myFrame[ixI] <= _curFrame < _myFrame[ixI+1].
             for(int ixI = 0; ixI < _myFrame.Length - 1; ixI++)
             {
                 if(_curFrame >= _myFrame[ixI] && _curFrame < _myFrame[ixI + 1])

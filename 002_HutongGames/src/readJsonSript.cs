@@ -115,9 +115,8 @@ public class maskControl : MonoBehaviour
         {
             for (int i = 0; i < playList.Count - 1; i++)
             {
-                // Strict comparisons mean a slider value exactly on an inner key frame leaves the
-                // shape unchanged.
-                if (oldFrame > playList[i].inDex && oldFrame < playList[i + 1].inDex)
+                // A slider value exactly on an inner key frame draws that key's shape.
+                if (oldFrame >= playList[i].inDex && oldFrame < playList[i + 1].inDex)
                 {
                     resultVec = new Vector2[oldList.Length];
                     for (int ixJ = 0; ixJ < oldList.Length; ixJ++)

@@ -22,6 +22,8 @@ using System.Security.Cryptography;
 public class saveJson : MonoBehaviour
 {
     public string urlUpload;
+    public string urlShrink = "https://api.tinify.com/shrink";
+    public string pathTempJson = "F:/Ralvavik@Project/contentVideoMaker/Ref/introTemplates/002_output/temp.json";
     Texture2D thumbPreview;
     public float progressing = 0;
     public Dropdown categories;
@@ -185,7 +187,7 @@ public class saveJson : MonoBehaviour
         byte[] xTexThumb = www.bytes;
         yield return xTexThumb;
 
-        UnityWebRequest wThumb = UnityWebRequest.Put("https://api.tinify.com/shrink", xTexThumb);
+        UnityWebRequest wThumb = UnityWebRequest.Put(urlShrink, xTexThumb);
         // Polls uploadProgress into progressing once per frame while the request runs.
         StartCoroutine(getProgress(wThumb));
         wThumb.SetRequestHeader("Authorization", _cred);
@@ -203,7 +205,7 @@ public class saveJson : MonoBehaviour
         yield return jjs;
 
         JSONObject _x = jjs.AsObject;
-        System.IO.File.WriteAllText("F:/Ralvavik@Project/contentVideoMaker/Ref/introTemplates/002_output/temp.json", _x.ToString());
+        System.IO.File.WriteAllText(pathTempJson, _x.ToString());
 
         string pid = "APP_ID_PLACEHOLDER";
         // The date is the UTC day, written day first as eight digits. The server must use the same
@@ -225,7 +227,7 @@ public class saveJson : MonoBehaviour
         // The local time suffix yyMMddHHmm gives minute resolution, so two uploads in the same
         // minute get the same name.
         myForm.AddField("templateName", "contentVideoMaker_" + PlayerPrefs.GetString("username") + System.DateTime.Now.ToString("yyMMddHHmm"));
-        myForm.AddField("_jsonfile", System.IO.File.ReadAllText("F:/Ralvavik@Project/contentVideoMaker/Ref/introTemplates/002_output/temp.json"));
+        myForm.AddField("_jsonfile", System.IO.File.ReadAllText(pathTempJson));
 
         WWW wwwww = new WWW(urlUpload, myForm.data, headers);
         // A failed upload is only logged, and the progress object is hidden either way.

@@ -104,7 +104,7 @@ public class saveState : MonoBehaviour
             {
                 yield return _file;
 
-                StartCoroutine(_file.saveStateNow(j));
+                StartCoroutine(_file.saveStateNow(i));
                 // Objects are saved one at a time. Each must set isDone, or this loop waits
                 // forever.
                 yield return new WaitUntil(() => (true == _file.isDone));

@@ -20,8 +20,6 @@ namespace HutongGames.PlayMaker.Actions
         // Code that runs on entering the state.
         public override void OnEnter()
         {
-            // With isAudio set, no picker opens and neither event is sent, so the state does not
-            // finish here.
             if(!isAudio)
             {
                 NativeGallery.Permission permission = NativeGallery.GetImageFromGallery((path) =>
@@ -41,6 +39,24 @@ namespace HutongGames.PlayMaker.Actions
                         Finish();
                     }
                 }, "Select your image", "image/*",1920);
+
+                Debug.Log("Permission result: " + permission);
+            }
+            else
+            {
+                NativeGallery.Permission permission = NativeGallery.GetAudioFromGallery((path) =>
+                {
+                    Debug.Log("Audio path: " + path);
+                    if (path != null)
+                    {
+                        StartCoroutine(getAudio(path));
+                    }
+                    else
+                    {
+                        Fsm.Event(failed);
+                        Finish();
+                    }
+                }, "Select your audio", "audio/*");
 
                 Debug.Log("Permission result: " + permission);
             }

@@ -55,7 +55,7 @@ namespace HutongGames.PlayMaker.Actions
 				if (mySlider.value < mySlider.maxValue)
 				{
 					audio.time = mySlider.value;
-					startTime = audio.time;
+					startTime.Value = audio.time;
 					audio.Play();
 					if (isSwitch.Value == true)
 					{

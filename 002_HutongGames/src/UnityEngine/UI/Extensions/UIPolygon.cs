@@ -14,7 +14,7 @@ namespace UnityEngine.UI.Extensions {
 			            vh2.AddVert(lala[c-1], color32, lala[c]);
 						vh2.AddVert(lala[c], color32, lala[c+1]);
 						vh2.AddVert(lala[c+1], color32, lala[c-1]);
-						vh2.AddTriangle(c-1,c,c+1);
+						vh2.AddTriangle(3*c-3,3*c-2,3*c-1);
 						vh2.FillMesh(m);
 			        }
 				} 
