@@ -167,7 +167,6 @@ save.thumbUrl = Path.Combine(data, "picture.png");
 PlayerPrefs.SetString("username", "demo");
 Engine.Step();
 save.saveJsonnow();
-Engine.RunUntil(() => save.progressObj.activeSelf);
 Engine.RunUntil(() => !save.progressObj.activeSelf, 1000);
 string upload = Directory.GetFiles(Path.Combine(data, "uploads")).Single();
 Say(14, "uploaded " + Path.GetFileName(upload) + ": " + File.ReadAllText(upload).Substring(0, 120) + "...");
