@@ -60,7 +60,9 @@ namespace SimpleJSON
             _ => new JSONData(e.GetRawText(), false),
         };
 
-        internal static string Quote(string s) => JsonSerializer.Serialize(s, new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
+        static readonly JsonSerializerOptions quoting = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
+        internal static string Quote(string s) => JsonSerializer.Serialize(s, quoting);
     }
 
     /// <summary>A string, or a number, true, false or null kept as its JSON text.</summary>

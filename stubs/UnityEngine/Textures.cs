@@ -66,9 +66,9 @@ namespace UnityEngine
                 return false;
             }
             Resize(image.Width, image.Height);
+            byte[] d = image.Data;
             for (int i = 0; i < pixels.Length; i++)
             {
-                byte[] d = image.Data;
                 pixels[(height - 1 - i / width) * width + i % width] = new Color32(d[i * 4], d[i * 4 + 1], d[i * 4 + 2], d[i * 4 + 3]);
             }
             return true;
