@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using HutongGames.PlayMaker;
 using UnityEngine;
@@ -105,14 +106,21 @@ public class CanvasJobsTests : SceneTest
         }
         Vector2[] Square(float half) => new[] { new Vector2(-half, half), new(half, half), new(half, -half), new(-half, -half) };
 
+        // A system culture whose decimal separator is a comma.
+        CultureInfo before = CultureInfo.CurrentCulture, culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        culture.NumberFormat.NumberDecimalSeparator = ",";
+        culture.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = culture;
+
         control.readJs("{\"pt\":{\"k\":[{\"t\":0,\"s\":[{\"v\":[[0,0],[100,0],[100,100],[0,100]]}]},"
-            + "{\"t\":10,\"s\":[{\"v\":[[20,20],[80,20],[80,80],[20,80]]}],\"e\":[{\"v\":[[40,40],[60,40],[60,60],[40,60]]}]},{\"t\":20}]}}");
+            + "{\"t\":10,\"s\":[{\"v\":[[20.5,20.5],[79.5,20.5],[79.5,79.5],[20.5,79.5]]}],\"e\":[{\"v\":[[40,40],[60,40],[60,60],[40,60]]}]},{\"t\":20}]}}");
 
         Assert.Equal(Square(50), Drawn(0));
-        Assert.Equal(Square(40), Drawn(5));
-        Assert.Equal(Square(30), Drawn(10));
+        Assert.Equal(Square(39.75f), Drawn(5));
+        Assert.Equal(Square(29.5f), Drawn(10));
         Assert.Equal(Square(10), Drawn(20));
         Assert.Equal(Square(10), Drawn(25));
         Assert.Equal(Square(50), Drawn(0));
+        CultureInfo.CurrentCulture = before;
     }
 }

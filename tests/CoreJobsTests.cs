@@ -44,7 +44,8 @@ public class CoreJobsTests : SceneTest
     [Fact]
     public void PlayAudioCustomPlaysFromTheSliderForFiveSeconds()
     {
-        Time.timeScale = 100;
+        // Entered while paused; the five seconds run once time runs again.
+        Time.timeScale = 0;
         (playAudioCustom action, AudioSource source, _) = Player(3, false);
         FsmFloat shared = action.startTime;
 
@@ -52,6 +53,8 @@ public class CoreJobsTests : SceneTest
         Assert.Equal(3, source.time);
         Assert.Same(shared, action.startTime);
         Assert.Equal(3, shared.Value);
+        Assert.False(Engine.RunUntil(() => action.Finished, 5));
+        Time.timeScale = 100;
         Assert.True(Engine.RunUntil(() => action.Finished));
         Assert.False(source.isPlaying);
     }
@@ -164,6 +167,35 @@ public class CoreJobsTests : SceneTest
             Engine.Step();
             Assert.Equal(new Vector3(9, 9, 9), first.position);
         }
+    }
+
+    [Fact]
+    public void SaveStateKeepsEachSlideInItsOwnSlot()
+    {
+        (saveState state, GameObject[] items) = SavedSlides();
+        GameObject late = Slide("late", false), unsaved = Slide("unsaved", false);
+        Engine.Step();
+        state.addStateObj(late);
+        Engine.RunUntil(() => state.saveList.Count == 3);
+        Transform lateChild = late.transform.GetChild(0).GetChild(0).GetChild(0);
+        Transform firstChild = items[0].transform.GetChild(0).GetChild(0).GetChild(0);
+        // The late object has saved no slide yet, and its child is scaled to zero.
+        late.transform.position = new Vector3(1, 2, 3);
+        lateChild.localScale = Vector3.zero;
+        state.saveAtIndex(2);
+        Engine.RunUntil(() => !state.progressing);
+        state.addStateObj(unsaved);
+        Engine.RunUntil(() => state.saveList.Count == 4);
+        late.transform.position = new Vector3(9, 9, 9);
+        lateChild.localScale = Vector3.one;
+        firstChild.localScale = Vector3.zero;
+
+        state.doLoad(2);
+
+        Assert.True(Engine.RunUntil(() => !state.progressing, 100));
+        Assert.Equal(new Vector3(1, 2, 3), late.transform.position);
+        Assert.Equal(Vector3.zero, lateChild.localScale);
+        Assert.Equal(Vector3.one, firstChild.localScale);
     }
 
     [Fact]

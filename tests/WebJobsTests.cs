@@ -71,6 +71,9 @@ public class WebJobsTests : SceneTest
         Assert.Equal(date, Server.LastHeaders["timezone"]);
         string salt = "$SALT_PLACEHOLDER";
         Assert.Equal(Md5("com.example.tests" + salt + "2.0" + salt + date + salt), Server.LastHeaders["lfcode"]);
+
+        getServiceJustList notJson = Walk(Server.Url, false, "picture.png", "a");
+        Assert.True(Engine.RunUntil(() => notJson.Finished, 10));
     }
 
     [Fact]

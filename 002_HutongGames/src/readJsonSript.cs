@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
@@ -70,7 +71,7 @@ public class maskControl : MonoBehaviour
                     // The pair's text "[0, [10,20]]" becomes "0, 10,20", so ss[1] and ss[2] are x
                     // and y.
                     string[] ss = xK.ToString().Replace("[", string.Empty).Replace("]", string.Empty).Split(new char[] { ',' });
-                    Vector2 vv = new Vector2(float.Parse(ss[1])-xOffset, hei-float.Parse(ss[2])-yOffset);
+                    Vector2 vv = new Vector2(float.Parse(ss[1], CultureInfo.InvariantCulture)-xOffset, hei-float.Parse(ss[2], CultureInfo.InvariantCulture)-yOffset);
                     ypH.myList[inDex] = vv;
                     inDex++;
                 }
@@ -84,7 +85,7 @@ public class maskControl : MonoBehaviour
                 foreach (KeyValuePair<string, JSONNode> xK in pp)
                 {
                     string[] ss = xK.ToString().Replace("[", string.Empty).Replace("]", string.Empty).Split(new char[] { ',' });
-                    Vector2 vv = new Vector2(float.Parse(ss[1]) - xOffset, hei - float.Parse(ss[2])- yOffset);
+                    Vector2 vv = new Vector2(float.Parse(ss[1], CultureInfo.InvariantCulture) - xOffset, hei - float.Parse(ss[2], CultureInfo.InvariantCulture)- yOffset);
                     ypH.myList[inDex] = vv;
                     inDex++;
                 }

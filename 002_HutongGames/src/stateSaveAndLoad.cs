@@ -24,8 +24,8 @@ public class stateSaveAndLoad : MonoBehaviour {
     }
 
     /// <summary>
-    /// A slot at or below Count is overwritten. A higher index is appended at the end, so it lands
-    /// at position Count rather than indexSave.
+    /// A slot below Count is overwritten. A higher index first fills the slots up to it with the
+    /// same values, so the state lands at position indexSave.
     /// </summary>
     public IEnumerator saveStateNow(int indexSave) {
         Debug.Log(indexSave);
@@ -34,21 +34,27 @@ public class stateSaveAndLoad : MonoBehaviour {
             pos[indexSave] = this.transform.position;
         }
         else {
-            pos.Add(this.transform.position);
+            while (pos.Count <= indexSave) {
+                pos.Add(this.transform.position);
+            }
         }
 
         if (rot.Count > indexSave) {
             rot[indexSave] = this.transform.rotation;
         }
         else {
-            rot.Add(this.transform.rotation);
+            while (rot.Count <= indexSave) {
+                rot.Add(this.transform.rotation);
+            }
         }
 
         if (sca.Count > indexSave) {
             sca[indexSave] = this.transform.localScale;
         }
         else {
-            sca.Add(this.transform.localScale);
+            while (sca.Count <= indexSave) {
+                sca.Add(this.transform.localScale);
+            }
         }
         // Needs a first child at each of three levels, or GetChild throws.
         Transform rr = this.transform.GetChild(0).transform.GetChild(0).transform.GetChild(0);
@@ -56,22 +62,25 @@ public class stateSaveAndLoad : MonoBehaviour {
             subPos[indexSave] = rr.transform.position;
         }
         else {
-            subPos.Add(rr.transform.position);
+            while (subPos.Count <= indexSave) {
+                subPos.Add(rr.transform.position);
+            }
         }
 
         if (subRot.Count > indexSave) {
             subRot[indexSave] = rr.transform.rotation;
         }
         else {
-            subRot.Add(rr.transform.rotation);
+            while (subRot.Count <= indexSave) {
+                subRot.Add(rr.transform.rotation);
+            }
         }
 
-        // A zero child scale is not saved, so subSca can hold fewer entries than the other lists.
-        if (rr.localScale != Vector3.zero) {
-            if (subSca.Count > indexSave) {
-                subSca[indexSave] = rr.localScale;
-            }
-            else {
+        if (subSca.Count > indexSave) {
+            subSca[indexSave] = rr.localScale;
+        }
+        else {
+            while (subSca.Count <= indexSave) {
                 subSca.Add(rr.localScale);
             }
         }
@@ -93,7 +102,9 @@ public class stateSaveAndLoad : MonoBehaviour {
             this.transform.position = pos[ii];
         }
         else {
-            pos.Add(this.transform.position);
+            while (pos.Count <= ii) {
+                pos.Add(this.transform.position);
+            }
         }
         // The FSM sees the restored position before rotation and scale are applied.
         this.GetComponent<PlayMakerFSM>().FsmVariables.GetFsmVector3("subA").Value = pos[ii];
@@ -105,14 +116,18 @@ public class stateSaveAndLoad : MonoBehaviour {
             this.transform.rotation = rot[ii];
         }
         else {
-            rot.Add(this.transform.rotation);
+            while (rot.Count <= ii) {
+                rot.Add(this.transform.rotation);
+            }
         }
         yield return new WaitForEndOfFrame();
         if (sca.Count > ii) {
             this.transform.localScale = sca[ii];
         }
         else {
-            sca.Add(this.transform.localScale);
+            while (sca.Count <= ii) {
+                sca.Add(this.transform.localScale);
+            }
         }
         yield return new WaitForEndOfFrame();
         Transform rr = this.transform.GetChild(0).transform.GetChild(0).transform.GetChild(0);
@@ -120,26 +135,30 @@ public class stateSaveAndLoad : MonoBehaviour {
             rr.transform.position = subPos[ii];
         }
         else {
-            subPos.Add(rr.transform.position);
+            while (subPos.Count <= ii) {
+                subPos.Add(rr.transform.position);
+            }
         }
         yield return new WaitForEndOfFrame();
         if (subRot.Count > ii) {
             rr.transform.rotation = subRot[ii];
         }
         else {
-            subRot.Add(rr.transform.rotation);
+            while (subRot.Count <= ii) {
+                subRot.Add(rr.transform.rotation);
+            }
         }
         yield return new WaitForEndOfFrame();
 
-        if (rr.localScale != Vector3.zero) {
-            if (subSca.Count > ii) {
-                rr.localScale = subSca[ii];
-            }
-            else {
+        if (subSca.Count > ii) {
+            rr.localScale = subSca[ii];
+        }
+        else {
+            while (subSca.Count <= ii) {
                 subSca.Add(rr.localScale);
             }
-            yield return new WaitForEndOfFrame();
         }
+        yield return new WaitForEndOfFrame();
         if (this.name == "textMain(Clone)") {
         }
         var isPlaying = this.GetComponent<PlayMakerFSM>().FsmVariables.GetFsmBool("isPlaying").Value;

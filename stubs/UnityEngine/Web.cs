@@ -49,7 +49,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WWW
+    public sealed class WWW : IDisposable
     {
         public WWW(string url) : this(url, null, new Dictionary<string, string>()) { }
 
@@ -66,6 +66,9 @@ namespace UnityEngine
         public bool isDone => true;
         public float progress => 1;
         public string text => Encoding.UTF8.GetString(bytes);
+
+        /// <summary>Holds nothing to free: the request completed when it was made.</summary>
+        public void Dispose() { }
 
         public Texture2D texture
         {
@@ -105,7 +108,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    public sealed class UnityWebRequest
+    public sealed class UnityWebRequest : IDisposable
     {
         readonly string method, url;
         readonly byte[] body;
@@ -128,6 +131,9 @@ namespace UnityEngine.Networking
         public float uploadProgress => downloadHandler == null ? 0 : 1;
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
+
+        /// <summary>Holds nothing to free: the request completed in Send.</summary>
+        public void Dispose() { }
 
         public AsyncOperation Send()
         {

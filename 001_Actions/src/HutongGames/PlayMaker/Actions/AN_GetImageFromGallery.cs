@@ -67,8 +67,16 @@ namespace HutongGames.PlayMaker.Actions
             WWW www = new WWW("file://" + myPath);
             // wait until loaded
             yield return new WaitUntil(() => www.isDone);
-            pickedAudio.Value = www.GetAudioClip();
-            Fsm.Event(loaded);
+            // A file that can't be read sends failed and stores nothing.
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                Fsm.Event(failed);
+            }
+            else
+            {
+                pickedAudio.Value = www.GetAudioClip();
+                Fsm.Event(loaded);
+            }
             Finish();
         }
         IEnumerator getPic(string myPath)
@@ -77,8 +85,16 @@ namespace HutongGames.PlayMaker.Actions
             WWW www = new WWW("file://" + myPath);
             // wait until loaded
             yield return new WaitUntil(() => www.isDone);
-            LoadedTexture.Value = www.texture;
-            Fsm.Event(loaded);
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                Fsm.Event(failed);
+            }
+            else
+            {
+                LoadedTexture.Value = www.texture;
+                Fsm.Event(loaded);
+            }
+            www.Dispose();
             Finish();
         }
     }

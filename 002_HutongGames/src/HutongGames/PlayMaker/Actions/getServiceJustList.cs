@@ -282,13 +282,18 @@ namespace HutongGames.PlayMaker.Actions
 
 					catch
 					{
-
+						Finish();
 					}
 
 
 
 				}
 
+				www.Dispose();
+			}
+			else
+			{
+				Finish();
 			}
 
 		}

@@ -65,7 +65,7 @@ namespace HutongGames.PlayMaker.Actions
 					}
 					
 					// Scaled by timeScale, so at 0.5 this waits 10 real seconds.
-					yield return new WaitForSecondsRealtime(5f / Time.timeScale);
+					yield return new WaitForSeconds(5f);
 					
 					if (audio.clip != null && audio.isPlaying)
 					{
