@@ -41,8 +41,7 @@ public class UIMeshRenderer : MaskableGraphic
 			}  
     		Vector3[] v3 = System.Array.ConvertAll(vertices2D, v => (Vector3)v);
 
-    		Triangulator tr = new Triangulator(vertices2D);
-		    int[] indices = tr.Triangulate();
+		    int[] indices = new Triangulator(vertices2D).Triangulate();
 
 	        mesh.vertices = v3;
 	        // newUV needs one entry per point in vertices2D.

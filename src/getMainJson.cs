@@ -27,10 +27,8 @@ public class getMainJson : MonoBehaviour
         StartCoroutine(mainNow(urlInput));
     }
 
-    IEnumerator mainNow(string _url)
+    IEnumerator mainNow(string url)
     {
-        string url = _url;
-        
         yield return url;
         // Yielding the WWW object suspends the coroutine until the download finishes or fails.
         WWW www = new WWW(url);
@@ -47,12 +45,10 @@ public class getMainJson : MonoBehaviour
             // Only the "assets" field is kept, as a string, in the global mainJs variable.
             string storeGameJson = allContent["assets"];
             yield return storeGameJson;
-            FsmString fsm1 = FsmVariables.GlobalVariables.GetFsmString("mainJs");
-            fsm1.Value = storeGameJson;
+            FsmVariables.GlobalVariables.GetFsmString("mainJs").Value = storeGameJson;
 
-            FsmString fs = FsmVariables.GlobalVariables.GetFsmString("logFB");
             // The event name is read from the global logFB variable.
-            FirebaseAnalytics.LogEvent(fs.Value);
+            FirebaseAnalytics.LogEvent(FsmVariables.GlobalVariables.GetFsmString("logFB").Value);
 
             // Scene index 1 replaces every open scene.
             SceneManager.LoadScene(1, LoadSceneMode.Single);

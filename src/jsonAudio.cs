@@ -44,8 +44,8 @@ public class jsonAudio : MonoBehaviour
             var xA = aA["music"];
             for (int j = 0; j < xA.Count; j++)
             {
-                title.Add((string)xA[j]["title"]);
-                author.Add((string)xA[j]["artist"]);
+                title.Add(xA[j]["title"]);
+                author.Add(xA[j]["artist"]);
                 // Stored without ".mp3"; changedVal appends it again to rebuild the stream path.
                 fileName.Add(xA[j]["source"].Value.Replace(".mp3",string.Empty));
             }

@@ -71,8 +71,7 @@ public class maskControl : MonoBehaviour
                     // The pair's text "[0, [10,20]]" becomes "0, 10,20", so ss[1] and ss[2] are x
                     // and y.
                     string[] ss = xK.ToString().Replace("[", string.Empty).Replace("]", string.Empty).Split(new char[] { ',' });
-                    Vector2 vv = new Vector2(float.Parse(ss[1], CultureInfo.InvariantCulture)-xOffset, hei-float.Parse(ss[2], CultureInfo.InvariantCulture)-yOffset);
-                    ypH.myList[inDex] = vv;
+                    ypH.myList[inDex] = new Vector2(float.Parse(ss[1], CultureInfo.InvariantCulture)-xOffset, hei-float.Parse(ss[2], CultureInfo.InvariantCulture)-yOffset);
                     inDex++;
                 }
             }
@@ -85,8 +84,7 @@ public class maskControl : MonoBehaviour
                 foreach (KeyValuePair<string, JSONNode> xK in pp)
                 {
                     string[] ss = xK.ToString().Replace("[", string.Empty).Replace("]", string.Empty).Split(new char[] { ',' });
-                    Vector2 vv = new Vector2(float.Parse(ss[1], CultureInfo.InvariantCulture) - xOffset, hei - float.Parse(ss[2], CultureInfo.InvariantCulture)- yOffset);
-                    ypH.myList[inDex] = vv;
+                    ypH.myList[inDex] = new Vector2(float.Parse(ss[1], CultureInfo.InvariantCulture) - xOffset, hei - float.Parse(ss[2], CultureInfo.InvariantCulture)- yOffset);
                     inDex++;
                 }
             }

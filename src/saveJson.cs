@@ -174,8 +174,6 @@ public class saveJson : MonoBehaviour
 
     public IEnumerator resetCam()
     {
-        byte[] bytes = System.Convert.FromBase64String(jjs.SaveToBinaryBase64());
-
         // Basic auth over "api:<key>", with a key picked at random per call. An empty key array
         // makes the index 0 and the lookup throws.
         string _auth = string.Format("{0}:{1}", "api", apiKeyTiny[UnityEngine.Random.Range(0, apiKeyTiny.Length)]);
@@ -197,15 +195,14 @@ public class saveJson : MonoBehaviour
         JSONNode jThumb = JSON.Parse(wThumb.downloadHandler.text);
 
         // previewImg takes the output.url field of the shrink response.
-        string pathThumb = (string)jThumb["output"]["url"];
+        string pathThumb = jThumb["output"]["url"];
         Debug.Log(pathThumb);
 
         jjs["previewImg"] = pathThumb;
 
         yield return jjs;
 
-        JSONObject _x = jjs.AsObject;
-        System.IO.File.WriteAllText(pathTempJson, _x.ToString());
+        System.IO.File.WriteAllText(pathTempJson, jjs.AsObject.ToString());
 
         string pid = "APP_ID_PLACEHOLDER";
         // The date is the UTC day, written day first as eight digits. The server must use the same

@@ -55,7 +55,7 @@ public class saveState : MonoBehaviour
 
         for (int i = 0; i < FsmVariables.GlobalVariables.GetFsmArray("listTexture").Length; i++)
         {
-            listTexture[i] = ((object[])FsmVariables.GlobalVariables.GetFsmArray("listTexture").Values)[i] as Texture;
+            listTexture[i] = FsmVariables.GlobalVariables.GetFsmArray("listTexture").Values[i] as Texture;
         }
 
         Debug.Log(listTexture.Length);
@@ -98,8 +98,6 @@ public class saveState : MonoBehaviour
             listState[i] = new statePara();
             listState[i].objP = new objParams[saveList.Count];
 
-            int j = 0;
-        
             foreach (stateSaveAndLoad _file in saveList)
             {
                 yield return _file;
@@ -109,7 +107,6 @@ public class saveState : MonoBehaviour
                 // forever.
                 yield return new WaitUntil(() => (true == _file.isDone));
                 Debug.Log("saved " + _file.name);
-                j++;
             }
 
             i++;

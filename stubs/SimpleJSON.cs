@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 
@@ -34,8 +33,6 @@ namespace SimpleJSON
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public override string ToString() => "";
-
-        public string SaveToBinaryBase64() => Convert.ToBase64String(Encoding.UTF8.GetBytes(ToString()));
 
         public static implicit operator string(JSONNode d) => d?.Value;
         public static implicit operator JSONNode(string s) => new JSONData(s, true);

@@ -32,7 +32,7 @@ namespace HutongGames.PlayMaker.Actions
 			// Sides are capped at maxSize; the texture is non-readable and mipmapped, and not in
 			// linear colour space.
 			outputTexture.Value =
-				(UnityEngine.Texture)NativeGallery.LoadImageAtPath (path.Value, maxSize.Value, true, true, false);
+				NativeGallery.LoadImageAtPath (path.Value, maxSize.Value, true, true, false);
 			yield return outputTexture.Value;
 
 			Finish ();

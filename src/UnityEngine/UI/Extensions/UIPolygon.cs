@@ -3,7 +3,6 @@ namespace UnityEngine.UI.Extensions {
 	public class UIPolygon : MaskableGraphic {
 		public Vector2[] lala;
 		protected override void OnPopulateMesh(Mesh m) {
-			var vh = new System.Collections.Generic.List<UIVertex>();
 			Color32 color32 = color;
 			if(lala.Length > 0){
 
