@@ -40,16 +40,16 @@ public class jsonAudio : MonoBehaviour
         if (string.IsNullOrEmpty(www.error))
         {
             tempJS = www.text;
-            JSONNode aA = JSON.Parse(tempJS);
-            var xA = aA["music"];
-            for (int j = 0; j < xA.Count; j++)
+            JSONNode allContent = JSON.Parse(tempJS);
+            var music = allContent["music"];
+            for (int j = 0; j < music.Count; j++)
             {
-                title.Add(xA[j]["title"]);
-                author.Add(xA[j]["artist"]);
+                title.Add(music[j]["title"]);
+                author.Add(music[j]["artist"]);
                 // Stored without ".mp3"; changedVal appends it again to rebuild the stream path.
-                fileName.Add(xA[j]["source"].Value.Replace(".mp3",string.Empty));
+                fileName.Add(music[j]["source"].Value.Replace(".mp3",string.Empty));
             }
-            Debug.Log(xA.Count);
+            Debug.Log(music.Count);
         }
         // This also runs when the request failed, and then adds no options.
         dropObj.AddOptions(fileName);
@@ -58,13 +58,13 @@ public class jsonAudio : MonoBehaviour
     public void changedVal()
     {
         Debug.Log("http://storage.googleapis.com/automotive-media/" + fileName[dropObj.value - 1] + ".mp3");
-        StartCoroutine(getAdu("http://storage.googleapis.com/automotive-media/" + fileName[dropObj.value - 1] + ".mp3"));
+        StartCoroutine(getAudio("http://storage.googleapis.com/automotive-media/" + fileName[dropObj.value - 1] + ".mp3"));
     }
 
-    IEnumerator getAdu(string path)
+    IEnumerator getAudio(string path)
     {
         WWW www = new WWW(path);
-        StartCoroutine(progrss(www));
+        StartCoroutine(progress(www));
         yield return www;
         if (string.IsNullOrEmpty(www.error))
         {
@@ -80,13 +80,13 @@ public class jsonAudio : MonoBehaviour
     /// <summary>
     /// Logs download progress once per frame by restarting itself until progress reaches 1.
     /// </summary>
-    IEnumerator progrss(WWW ww1)
+    IEnumerator progress(WWW www)
     {
         yield return new WaitForEndOfFrame();
-        if (ww1!=null && ww1.progress< 1)
+        if (www!=null && www.progress< 1)
         {
-            Debug.Log(ww1.progress);
-            StartCoroutine(progrss(ww1));
+            Debug.Log(www.progress);
+            StartCoroutine(progress(www));
         }
     }
 

@@ -24,7 +24,7 @@ public struct myJobs : IJobParallelFor
     /// <summary>
     /// Every index does the same work over the whole arrays.
     /// </summary>
-    public void Execute(int iJJ)
+    public void Execute(int index)
     {
         // Before the first keyframe, the first value is held.
         if(_curFrame < _myFrame[0])
@@ -68,27 +68,27 @@ public struct myJobs : IJobParallelFor
         }
         if(_curFrame >= _myFrame[0] && _curFrame <= _myFrame[_myFrame.Length - 1])
         {
-            // Looks for _myFrame[ixI] <= _curFrame < _myFrame[ixI+1].
-            for(int ixI = 0; ixI < _myFrame.Length - 1; ixI++)
+            // Looks for _myFrame[i] <= _curFrame < _myFrame[i+1].
+            for(int i = 0; i < _myFrame.Length - 1; i++)
             {
-                if(_curFrame >= _myFrame[ixI] && _curFrame < _myFrame[ixI + 1])
+                if(_curFrame >= _myFrame[i] && _curFrame < _myFrame[i + 1])
                 {
-                    float flLerp = (_curFrame + 1 - _myFrame[ixI]) / (_myFrame[ixI + 1] - _myFrame[ixI]);
+                    float flLerp = (_curFrame + 1 - _myFrame[i]) / (_myFrame[i + 1] - _myFrame[i]);
                     if(!_isFloat)
                     {
                         if(!_isColor)
                         {
-                            _v3Output = Vector3.Lerp(_myVector[ixI], _myVector[ixI + 1], flLerp);
+                            _v3Output = Vector3.Lerp(_myVector[i], _myVector[i + 1], flLerp);
                         }
                         else
                         {
-                            _colorOut = Color.Lerp(_myColor[ixI], _myColor[ixI + 1], flLerp);
+                            _colorOut = Color.Lerp(_myColor[i], _myColor[i + 1], flLerp);
                         }
                         
                     }
                     else
                     {
-                        _flOutput = Mathf.Lerp(_myFloat[ixI], _myFloat[ixI + 1], flLerp);
+                        _flOutput = Mathf.Lerp(_myFloat[i], _myFloat[i + 1], flLerp);
                     }
                     break;
                 }

@@ -50,45 +50,45 @@ public class maskControl : MonoBehaviour
         // so yOffset is 50, and source y 20 becomes 100-20-50 = 30.
         xOffset = GetComponent<RectTransform>().pivot.x *wid;
         yOffset = GetComponent<RectTransform>().pivot.y *hei;
-        JSONNode aA = JSONNode.Parse(myJs);
-        var xA = aA["pt"]["k"].AsArray;
+        JSONNode allContent = JSONNode.Parse(myJs);
+        var keys = allContent["pt"]["k"].AsArray;
         playList = new List<myParam>();
-        for (int i = 0; i < xA.Count; i++)
+        for (int i = 0; i < keys.Count; i++)
         {
-            myParam ypH = new myParam();
-            var temp = xA[i];
+            myParam keyframe = new myParam();
+            var key = keys[i];
             // Text longer than 20 chars counts as a full key with a start shape "s". Shorter keys
             // reuse the previous key's end shape "e", so the first key must be a full one.
-            if(temp.ToString().Length > 20)
+            if(key.ToString().Length > 20)
             {
                 // A missing or non-integer "t" leaves the frame at 0.
-                int.TryParse(temp["t"].Value, out ypH.inDex);
-                var zzA = xA[i]["s"].AsArray[0]["v"].AsArray;
-                ypH.myList = new Vector2[zzA.Count];
-                int inDex = 0;
-                foreach (KeyValuePair<string, JSONNode> xK in zzA)
+                int.TryParse(key["t"].Value, out keyframe.inDex);
+                var points = keys[i]["s"].AsArray[0]["v"].AsArray;
+                keyframe.myList = new Vector2[points.Count];
+                int index = 0;
+                foreach (KeyValuePair<string, JSONNode> point in points)
                 {
-                    // The pair's text "[0, [10,20]]" becomes "0, 10,20", so ss[1] and ss[2] are x
-                    // and y.
-                    string[] ss = xK.ToString().Replace("[", string.Empty).Replace("]", string.Empty).Split(new char[] { ',' });
-                    ypH.myList[inDex] = new Vector2(float.Parse(ss[1], CultureInfo.InvariantCulture)-xOffset, hei-float.Parse(ss[2], CultureInfo.InvariantCulture)-yOffset);
-                    inDex++;
+                    // The pair's text "[0, [10,20]]" becomes "0, 10,20", so coords[1] and coords[2]
+                    // are x and y.
+                    string[] coords = point.ToString().Replace("[", string.Empty).Replace("]", string.Empty).Split(new char[] { ',' });
+                    keyframe.myList[index] = new Vector2(float.Parse(coords[1], CultureInfo.InvariantCulture)-xOffset, hei-float.Parse(coords[2], CultureInfo.InvariantCulture)-yOffset);
+                    index++;
                 }
             }
             else
             {
-                int.TryParse(xA[i]["t"].Value, out ypH.inDex);
-                var pp = xA[i - 1]["e"].AsArray[0]["v"].AsArray;
-                ypH.myList = new Vector2[pp.Count];
-                int inDex = 0;
-                foreach (KeyValuePair<string, JSONNode> xK in pp)
+                int.TryParse(keys[i]["t"].Value, out keyframe.inDex);
+                var points = keys[i - 1]["e"].AsArray[0]["v"].AsArray;
+                keyframe.myList = new Vector2[points.Count];
+                int index = 0;
+                foreach (KeyValuePair<string, JSONNode> point in points)
                 {
-                    string[] ss = xK.ToString().Replace("[", string.Empty).Replace("]", string.Empty).Split(new char[] { ',' });
-                    ypH.myList[inDex] = new Vector2(float.Parse(ss[1], CultureInfo.InvariantCulture) - xOffset, hei - float.Parse(ss[2], CultureInfo.InvariantCulture)- yOffset);
-                    inDex++;
+                    string[] coords = point.ToString().Replace("[", string.Empty).Replace("]", string.Empty).Split(new char[] { ',' });
+                    keyframe.myList[index] = new Vector2(float.Parse(coords[1], CultureInfo.InvariantCulture) - xOffset, hei - float.Parse(coords[2], CultureInfo.InvariantCulture)- yOffset);
+                    index++;
                 }
             }
-            playList.Add(ypH);
+            playList.Add(keyframe);
         }
         oldList = playList[0].myList;
         drawPolygon(oldList);
@@ -118,12 +118,12 @@ public class maskControl : MonoBehaviour
                 if (oldFrame >= playList[i].inDex && oldFrame < playList[i + 1].inDex)
                 {
                     resultVec = new Vector2[oldList.Length];
-                    for (int ixJ = 0; ixJ < oldList.Length; ixJ++)
+                    for (int j = 0; j < oldList.Length; j++)
                     {
                         // Example: keys at 10 and 30 with slider 15 give (15-10)/20 = 0.25. Both
                         // key shapes need at least oldList.Length points.
                         float lerp = (oldFrame - playList[i].inDex) / (playList[i + 1].inDex - playList[i].inDex);
-                        resultVec[ixJ] = Vector2.Lerp(playList[i].myList[ixJ], playList[i + 1].myList[ixJ], lerp);
+                        resultVec[j] = Vector2.Lerp(playList[i].myList[j], playList[i + 1].myList[j], lerp);
                     }
                     oldList = resultVec;
                     drawPolygon(oldList);

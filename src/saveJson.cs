@@ -29,7 +29,7 @@ public class saveJson : MonoBehaviour
     public Dropdown categories;
     public string[] apiKeyTiny;
     public GameObject progressObj;
-    private JSONNode jjs;
+    private JSONNode record;
     public Camera cam;
     public string inputJsonRaw, thumbUrl;
     private JSONNode jSub;
@@ -143,32 +143,32 @@ public class saveJson : MonoBehaviour
 
         WWW www = new WWW(Application.streamingAssetsPath + "/sample.json");
         yield return www;
-        jjs = JSON.Parse(www.text);
-        yield return jjs;
+        record = JSON.Parse(www.text);
+        yield return record;
 
-        jjs["templateName"] = "contentVideoMaker";
+        record["templateName"] = "contentVideoMaker";
 
-        jjs["uploadby"] = SystemInfo.deviceName + " | " + SystemInfo.deviceModel;
-        jjs["publicDate"] = System.DateTime.Today.ToString();
+        record["uploadby"] = SystemInfo.deviceName + " | " + SystemInfo.deviceModel;
+        record["publicDate"] = System.DateTime.Today.ToString();
 
         // Option text must be "name,id". Without a comma, Split(',')[1] throws, the coroutine
         // stops and the progress object stays visible.
-        jjs["templateCategory"] = categories.options[categories.value].text.Split(',')[0];
-        jjs["templateCategoryID"] = categories.options[categories.value].text.Split(',')[1];
+        record["templateCategory"] = categories.options[categories.value].text.Split(',')[0];
+        record["templateCategoryID"] = categories.options[categories.value].text.Split(',')[1];
 
-        string _temp = System.IO.File.ReadAllText(inputJsonRaw);
-        yield return _temp;
+        string asset = System.IO.File.ReadAllText(inputJsonRaw);
+        yield return asset;
         // Strips the data-URI prefix so assets hold only the base64 payload. Only the PNG prefix
         // is removed.
-        _temp = _temp.Replace("data:image/png;base64,", string.Empty);
-        yield return _temp;
+        asset = asset.Replace("data:image/png;base64,", string.Empty);
+        yield return asset;
 
-        jjs["assets"] = _temp;
-        Debug.Log(jjs["assets"]);
+        record["assets"] = asset;
+        Debug.Log(record["assets"]);
 
         yield return new WaitForEndOfFrame();
 
-        // Runs only after jjs is filled, because resetCam reads and extends it.
+        // Runs only after record is filled, because resetCam reads and extends it.
         StartCoroutine(resetCam());
     }
 
@@ -182,10 +182,10 @@ public class saveJson : MonoBehaviour
 
         WWW www = new WWW("file://" + thumbUrl);
         yield return www;
-        byte[] xTexThumb = www.bytes;
-        yield return xTexThumb;
+        byte[] thumbBytes = www.bytes;
+        yield return thumbBytes;
 
-        UnityWebRequest wThumb = UnityWebRequest.Put(urlShrink, xTexThumb);
+        UnityWebRequest wThumb = UnityWebRequest.Put(urlShrink, thumbBytes);
         // Polls uploadProgress into progressing once per frame while the request runs.
         StartCoroutine(getProgress(wThumb));
         wThumb.SetRequestHeader("Authorization", _cred);
@@ -198,26 +198,26 @@ public class saveJson : MonoBehaviour
         string pathThumb = jThumb["output"]["url"];
         Debug.Log(pathThumb);
 
-        jjs["previewImg"] = pathThumb;
+        record["previewImg"] = pathThumb;
 
-        yield return jjs;
+        yield return record;
 
-        System.IO.File.WriteAllText(pathTempJson, jjs.AsObject.ToString());
+        System.IO.File.WriteAllText(pathTempJson, record.AsObject.ToString());
 
         string pid = "APP_ID_PLACEHOLDER";
         // The date is the UTC day, written day first as eight digits. The server must use the same
         // day for lfcode to match.
         string timezone = System.DateTime.UtcNow.ToString("ddMMyyyy");
-        string verSion = "1";
-        string sAnd = "SALT_PLACEHOLDER";
+        string version = "1";
+        string salt = "SALT_PLACEHOLDER";
         // The signature is MD5 over id, salt, version, salt, date and salt concatenated in that
         // order. Changing the order or any part changes the hash.
-        string lfcode = Md5Sum(pid + sAnd + verSion + sAnd + timezone + sAnd);
+        string lfcode = Md5Sum(pid + salt + version + salt + timezone + salt);
 
         Dictionary<string, string> headers = new Dictionary<string, string>();
         headers.Add("appid", pid);
         headers.Add("timezone", timezone);
-        headers.Add("sversion", verSion);
+        headers.Add("sversion", version);
         headers.Add("lfcode", lfcode);
 
         WWWForm myForm = new WWWForm();
@@ -226,13 +226,13 @@ public class saveJson : MonoBehaviour
         myForm.AddField("templateName", "contentVideoMaker_" + PlayerPrefs.GetString("username") + System.DateTime.Now.ToString("yyMMddHHmm"));
         myForm.AddField("_jsonfile", System.IO.File.ReadAllText(pathTempJson));
 
-        WWW wwwww = new WWW(urlUpload, myForm.data, headers);
+        WWW upload = new WWW(urlUpload, myForm.data, headers);
         // A failed upload is only logged, and the progress object is hidden either way.
-        yield return new WaitUntil(() => wwwww.isDone);
+        yield return new WaitUntil(() => upload.isDone);
 
-        if (!string.IsNullOrEmpty(wwwww.error))
+        if (!string.IsNullOrEmpty(upload.error))
         {
-            Debug.Log(wwwww.error);
+            Debug.Log(upload.error);
         }
 
         yield return new WaitForSeconds(1);

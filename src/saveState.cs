@@ -92,21 +92,21 @@ public class saveState : MonoBehaviour
 
         int i = 0;
 
-        foreach (Texture tempSave in listTexture)
+        foreach (Texture slideTexture in listTexture)
         {
             Debug.Log(i + " " + listState.Length);
             listState[i] = new statePara();
             listState[i].objP = new objParams[saveList.Count];
 
-            foreach (stateSaveAndLoad _file in saveList)
+            foreach (stateSaveAndLoad stateObj in saveList)
             {
-                yield return _file;
+                yield return stateObj;
 
-                StartCoroutine(_file.saveStateNow(i));
+                StartCoroutine(stateObj.saveStateNow(i));
                 // Objects are saved one at a time. Each must set isDone, or this loop waits
                 // forever.
-                yield return new WaitUntil(() => (true == _file.isDone));
-                Debug.Log("saved " + _file.name);
+                yield return new WaitUntil(() => (true == stateObj.isDone));
+                Debug.Log("saved " + stateObj.name);
             }
 
             i++;
@@ -131,10 +131,10 @@ public class saveState : MonoBehaviour
 
     IEnumerator savenow(int index)
     {
-        foreach (stateSaveAndLoad _file in saveList)
+        foreach (stateSaveAndLoad stateObj in saveList)
         {
-            StartCoroutine(_file.saveStateNow(index));
-            yield return new WaitUntil(() => (true == _file.isDone));
+            StartCoroutine(stateObj.saveStateNow(index));
+            yield return new WaitUntil(() => (true == stateObj.isDone));
         }
         progressing = false;
     }
@@ -154,10 +154,10 @@ public class saveState : MonoBehaviour
 
     IEnumerator loadnow(int index)
     {
-        foreach (stateSaveAndLoad _file in saveList)
+        foreach (stateSaveAndLoad stateObj in saveList)
         {
-            StartCoroutine(_file.loadStateNow(index));
-            yield return new WaitUntil(() => (true == _file.isDone));
+            StartCoroutine(stateObj.loadStateNow(index));
+            yield return new WaitUntil(() => (true == stateObj.isDone));
         }
         progressing = false;
 
@@ -181,11 +181,11 @@ public class saveState : MonoBehaviour
 
         // Objects with isCap set get "play" once, before the first slide. The others get it after
         // each load from the second slide on.
-        foreach (stateSaveAndLoad _file in saveList)
+        foreach (stateSaveAndLoad stateObj in saveList)
         {
-            if (_file.gameObject.GetComponent<PlayMakerFSM>().FsmVariables.GetFsmBool("isCap").Value)
+            if (stateObj.gameObject.GetComponent<PlayMakerFSM>().FsmVariables.GetFsmBool("isCap").Value)
             {
-                _file.gameObject.GetComponent<PlayMakerFSM>().SendEvent("play");
+                stateObj.gameObject.GetComponent<PlayMakerFSM>().SendEvent("play");
             }
         }
 
@@ -200,11 +200,11 @@ public class saveState : MonoBehaviour
 
             if (i > 0)
             {
-                foreach (stateSaveAndLoad _file in saveList)
+                foreach (stateSaveAndLoad stateObj in saveList)
                 {
-                    if (!_file.gameObject.GetComponent<PlayMakerFSM>().FsmVariables.GetFsmBool("isCap").Value)
+                    if (!stateObj.gameObject.GetComponent<PlayMakerFSM>().FsmVariables.GetFsmBool("isCap").Value)
                     {
-                        _file.gameObject.GetComponent<PlayMakerFSM>().SendEvent("play");
+                        stateObj.gameObject.GetComponent<PlayMakerFSM>().SendEvent("play");
                     }
                 }
             }

@@ -57,31 +57,31 @@ public class stateSaveAndLoad : MonoBehaviour {
             }
         }
         // Needs a first child at each of three levels, or GetChild throws.
-        Transform rr = this.transform.GetChild(0).transform.GetChild(0).transform.GetChild(0);
+        Transform subChild = this.transform.GetChild(0).transform.GetChild(0).transform.GetChild(0);
         if (subPos.Count > indexSave) {
-            subPos[indexSave] = rr.transform.position;
+            subPos[indexSave] = subChild.transform.position;
         }
         else {
             while (subPos.Count <= indexSave) {
-                subPos.Add(rr.transform.position);
+                subPos.Add(subChild.transform.position);
             }
         }
 
         if (subRot.Count > indexSave) {
-            subRot[indexSave] = rr.transform.rotation;
+            subRot[indexSave] = subChild.transform.rotation;
         }
         else {
             while (subRot.Count <= indexSave) {
-                subRot.Add(rr.transform.rotation);
+                subRot.Add(subChild.transform.rotation);
             }
         }
 
         if (subSca.Count > indexSave) {
-            subSca[indexSave] = rr.localScale;
+            subSca[indexSave] = subChild.localScale;
         }
         else {
             while (subSca.Count <= indexSave) {
-                subSca.Add(rr.localScale);
+                subSca.Add(subChild.localScale);
             }
         }
         if (this.name == "textMain(Clone)") {
@@ -130,32 +130,32 @@ public class stateSaveAndLoad : MonoBehaviour {
             }
         }
         yield return new WaitForEndOfFrame();
-        Transform rr = this.transform.GetChild(0).transform.GetChild(0).transform.GetChild(0);
+        Transform subChild = this.transform.GetChild(0).transform.GetChild(0).transform.GetChild(0);
         if (subPos.Count > ii) {
-            rr.transform.position = subPos[ii];
+            subChild.transform.position = subPos[ii];
         }
         else {
             while (subPos.Count <= ii) {
-                subPos.Add(rr.transform.position);
+                subPos.Add(subChild.transform.position);
             }
         }
         yield return new WaitForEndOfFrame();
         if (subRot.Count > ii) {
-            rr.transform.rotation = subRot[ii];
+            subChild.transform.rotation = subRot[ii];
         }
         else {
             while (subRot.Count <= ii) {
-                subRot.Add(rr.transform.rotation);
+                subRot.Add(subChild.transform.rotation);
             }
         }
         yield return new WaitForEndOfFrame();
 
         if (subSca.Count > ii) {
-            rr.localScale = subSca[ii];
+            subChild.localScale = subSca[ii];
         }
         else {
             while (subSca.Count <= ii) {
-                subSca.Add(rr.localScale);
+                subSca.Add(subChild.localScale);
             }
         }
         yield return new WaitForEndOfFrame();

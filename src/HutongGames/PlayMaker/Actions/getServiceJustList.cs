@@ -94,12 +94,12 @@ namespace HutongGames.PlayMaker.Actions
 				// UTC date as eight digits, day first, so the signature changes at UTC midnight,
 				// not local midnight.
 				string timezone = System.DateTime.UtcNow.ToString("ddMMyyyy");
-				string verSion = Application.version;
-				string sAnd = "$SALT_PLACEHOLDER";
+				string version = Application.version;
+				string salt = "$SALT_PLACEHOLDER";
 
-				// Hashes id, version and date, each followed by the separator. The same three
+				// Hashes id, version and date, each followed by the salt. The same three
 				// values are also sent below as appid, sversion and timezone headers.
-				string lfcode = Md5Sum(pid + sAnd + verSion + sAnd + timezone + sAnd);
+				string lfcode = Md5Sum(pid + salt + version + salt + timezone + salt);
 
 				// codeRoom is appended with no separator, so urlVal must end exactly where the
 				// code begins.
@@ -107,7 +107,7 @@ namespace HutongGames.PlayMaker.Actions
 				www.SetRequestHeader("Content-Type", "application/json");
 				www.SetRequestHeader("appid", pid);
 				www.SetRequestHeader("timezone", timezone);
-				www.SetRequestHeader("sversion", verSion);
+				www.SetRequestHeader("sversion", version);
 				www.SetRequestHeader("lfcode", lfcode);
 
 				// The coroutine resumes only once the request has completed or failed.

@@ -6,15 +6,15 @@ namespace UnityEngine.UI.Extensions {
 			Color32 color32 = color;
 			if(lala.Length > 0){
 
-				using (var vh2 = new VertexHelper()) {
+				using (var vh = new VertexHelper()) {
 			        // Each inner point makes a triangle with its neighbours; fewer than three
 			        // points add nothing and leave m untouched.
 			        for (int c = 1; c < lala.Length - 1; c++) {		        
-			            vh2.AddVert(lala[c-1], color32, lala[c]);
-						vh2.AddVert(lala[c], color32, lala[c+1]);
-						vh2.AddVert(lala[c+1], color32, lala[c-1]);
-						vh2.AddTriangle(3*c-3,3*c-2,3*c-1);
-						vh2.FillMesh(m);
+			            vh.AddVert(lala[c-1], color32, lala[c]);
+						vh.AddVert(lala[c], color32, lala[c+1]);
+						vh.AddVert(lala[c+1], color32, lala[c-1]);
+						vh.AddTriangle(3*c-3,3*c-2,3*c-1);
+						vh.FillMesh(m);
 			        }
 				} 
 		    }
