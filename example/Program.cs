@@ -33,21 +33,21 @@ mainCamera.AddComponent<AudioSource>();
 mainCamera.AddComponent<PlayMakerFSM>();
 takePicTex capture = mainCamera.AddComponent<takePicTex>();
 
-// 1: pick a picture, then an MP3.
+// Pick a picture, then an MP3.
 AN_GetImageFromGallery picture = Enter(new AN_GetImageFromGallery { LoadedTexture = new FsmTexture(), loaded = new FsmEvent("loaded"), failed = new FsmEvent("failed") });
 Engine.RunUntil(() => picture.Finished);
 Texture picked = picture.LoadedTexture.Value;
-Say(1, "picture " + (picked ? picked.width + "x" + picked.height : "none") + ", event " + picture.Fsm.Events.Last());
+Say("AN_GetImageFromGallery", "picture " + (picked ? picked.width + "x" + picked.height : "none") + ", event " + picture.Fsm.Events.Last());
 AN_GetImageFromGallery audio = Enter(new AN_GetImageFromGallery { isAudio = true, pickedAudio = new FsmObject(), loaded = new FsmEvent("loaded"), failed = new FsmEvent("failed") });
 Engine.RunUntil(() => audio.Finished);
 AudioClip clip = audio.pickedAudio.Value as AudioClip ?? new WWW(Path.Combine(data, "automotive-media/tone_b.mp3")).GetAudioClip();
-Say(1, "audio " + (audio.pickedAudio.Value ? "picked" : "none") + ", event " + audio.Fsm.Events.Last() + "; clip " + clip.samples + " samples, " + clip.channels + " ch, " + clip.frequency + " Hz");
+Say("AN_GetImageFromGallery", "audio " + (audio.pickedAudio.Value ? "picked" : "none") + ", event " + audio.Fsm.Events.Last() + "; clip " + clip.samples + " samples, " + clip.channels + " ch, " + clip.frequency + " Hz");
 
-// 2: a swipe from the native side.
-ISN_GestureRecognizer.Instance.OnSwipe += direction => Say(2, "OnSwipe " + direction);
+// A swipe from the native side.
+ISN_GestureRecognizer.Instance.OnSwipe += direction => Say("ISN_GestureRecognizer", "OnSwipe " + direction);
 GameObject.Find("ISN_GestureRecognizer").SendMessage("OnSwipeAction", "2");
 
-// 3: the clip's waveform.
+// The clip's waveform.
 GameObject wave = new GameObject("waveform");
 ((RectTransform)wave.transform).sizeDelta = new Vector2(64, 32);
 RawImage waveImage = wave.AddComponent<RawImage>();
@@ -56,23 +56,23 @@ getAudio waveform = Enter(new getAudio { myClip = new FsmObject { Value = clip }
 Engine.RunUntil(() => waveform.Finished);
 Texture2D waveTexture = (Texture2D)waveImage.texture;
 int lit = Enumerable.Range(0, 64 * 32).Count(i => waveTexture.GetPixel(i % 64, i / 64) == new Color(0, 1, 0));
-Say(3, "texture " + waveTexture.width + "x" + waveTexture.height + " with " + lit + " waveform pixels, length " + waveform.totalLengh.Value + " s");
+Say("getAudio", "texture " + waveTexture.width + "x" + waveTexture.height + " with " + lit + " waveform pixels, length " + waveform.totalLengh.Value + " s");
 
-// 4: the package name.
-Say(4, Enter(new getPackageName { packageName = new FsmString() }).packageName.Value);
+// The package name.
+Say("getPackageName", Enter(new getPackageName { packageName = new FsmString() }).packageName.Value);
 
-// 5: walk keys in given JSON, then in the signed answer of the service.
+// Walk keys in given JSON, then in the signed answer of the service.
 getServiceJustList given = Enter(Service("{\"a\":{\"b\":{\"c\":\"xy\"}}}", "", "c", true));
 getServiceJustList served = Enter(Service(server.Url + "service/", "room1", "list", false));
 Engine.RunUntil(() => served.Finished);
-Say(5, "given JSON: " + given.result.Value + "; served list: " + string.Join(" ", served.resultArray.Values) + ", text " + served.resultString.Value + ", lfcode " + server.LastHeaders?["lfcode"]);
+Say("getServiceJustList", "given JSON: " + given.result.Value + "; served list: " + string.Join(" ", served.resultArray.Values) + ", text " + served.resultString.Value + ", lfcode " + server.LastHeaders?["lfcode"]);
 
-// 6: an image file, sides capped at 2.
+// An image file, sides capped at 2.
 loadTextureNative native = Enter(new loadTextureNative { path = new FsmString { Value = Path.Combine(data, "picture.png") }, maxSize = new FsmInt { Value = 2 }, outputTexture = new FsmTexture() });
 Engine.RunUntil(() => native.Finished);
-Say(6, "loaded " + native.outputTexture.Value.width + "x" + native.outputTexture.Value.height);
+Say("loadTextureNative", "loaded " + native.outputTexture.Value.width + "x" + native.outputTexture.Value.height);
 
-// 7: preview from the slider for five (scaled) seconds.
+// Preview from the slider for five (scaled) seconds.
 GameObject player = new GameObject("player");
 AudioSource source = player.AddComponent<AudioSource>();
 source.clip = clip;
@@ -80,11 +80,11 @@ Slider slider = player.AddComponent<Slider>();
 slider.value = 0.1f;
 playAudioCustom preview = Enter(new playAudioCustom { isSwitch = new FsmBool(), gameObject = new FsmOwnerDefault { GameObject = new FsmGameObject { Value = player } }, startTime = new FsmFloat(), mySlider = slider });
 Engine.RunUntil(() => source.isPlaying);
-Say(7, "playing from " + preview.startTime.Value + " s");
+Say("playAudioCustom", "playing from " + preview.startTime.Value + " s");
 Engine.RunUntil(() => preview.Finished);
-Say(7, "stopped: " + !source.isPlaying + ", finished: " + preview.Finished);
+Say("playAudioCustom", "stopped: " + !source.isPlaying + ", finished: " + preview.Finished);
 
-// 8: an L-shaped mask, hidden and shown again.
+// An L-shaped mask, hidden and shown again.
 GameObject mask = new GameObject("mask");
 mask.AddComponent<CanvasRenderer>();
 UIMeshRenderer maskRenderer = mask.AddComponent<UIMeshRenderer>();
@@ -93,26 +93,26 @@ maskRenderer.vertices2D = new[] { new Vector2(0, 0), new Vector2(2, 0), new Vect
 maskRenderer.newUV = maskRenderer.vertices2D;
 Engine.Step();
 Engine.Step();
-Say(8, "shown: " + Describe(mask.GetComponent<CanvasRenderer>().mesh));
+Say("UIMeshRenderer", "shown: " + Describe(mask.GetComponent<CanvasRenderer>().mesh));
 maskRenderer.setVisiNow(false);
 Engine.Step();
-Say(8, "hidden: " + Describe(mask.GetComponent<CanvasRenderer>().mesh));
+Say("UIMeshRenderer", "hidden: " + Describe(mask.GetComponent<CanvasRenderer>().mesh));
 maskRenderer.setVisiNow(true);
 Engine.Step();
 
-// 9: a polygon primitive.
+// A polygon primitive.
 GameObject polygonObject = new GameObject("polygon");
 polygonObject.AddComponent<UIPolygon>().lala = new[] { new Vector2(0, 0), new Vector2(4, 0), new Vector2(5, 3), new Vector2(2, 5), new Vector2(-1, 3) };
 Engine.Step();
-Say(9, Describe(polygonObject.GetComponent<CanvasRenderer>().mesh));
+Say("UIPolygon", Describe(polygonObject.GetComponent<CanvasRenderer>().mesh));
 
-// 10: the main config.
+// The main config.
 FsmVariables.GlobalVariables.GetFsmString("logFB").Value = "app_open";
 new GameObject("config").AddComponent<getMainJson>().getMainNow(server.Url + "main.json");
 Engine.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 100);
-Say(10, "mainJs " + FsmVariables.GlobalVariables.GetFsmString("mainJs").Value + ", event " + FirebaseAnalytics.LoggedEvents.LastOrDefault() + ", scene " + SceneManager.GetActiveScene().buildIndex);
+Say("getMainJson", "mainJs " + FsmVariables.GlobalVariables.GetFsmString("mainJs").Value + ", event " + FirebaseAnalytics.LoggedEvents.LastOrDefault() + ", scene " + SceneManager.GetActiveScene().buildIndex);
 
-// 11: the music catalogue, then the second track.
+// The music catalogue, then the second track.
 GameObject music = new GameObject("music");
 Dropdown dropdown = music.AddComponent<Dropdown>();
 dropdown.options.Add(new Dropdown.OptionData("Choose music"));
@@ -122,9 +122,9 @@ Engine.RunUntil(() => dropdown.options.Count > 1, 100);
 dropdown.value = 2;
 catalogue.changedVal();
 Engine.RunUntil(() => catalogue.sourCe.isPlaying, 100);
-Say(11, "options " + string.Join(", ", dropdown.options.Select(o => o.text)) + "; playing " + catalogue.sourCe.clip?.channels + " ch " + catalogue.sourCe.clip?.frequency + " Hz");
+Say("jsonAudio", "options " + string.Join(", ", dropdown.options.Select(o => o.text)) + "; playing " + catalogue.sourCe.clip?.channels + " ch " + catalogue.sourCe.clip?.frequency + " Hz");
 
-// 12: keyframes at frame 4 of 0..10.
+// Keyframes at frame 4 of 0..10.
 myJobs job = new myJobs { _myFrame = new NativeArray<float>(new[] { 0f, 10f }, Allocator.Temp), _myFloat = new NativeArray<float>(new[] { 0f, 100f }, Allocator.Temp),
     _myVector = new NativeArray<Vector3>(new[] { Vector3.zero, new Vector3(10, 20, 30) }, Allocator.Temp), _myColor = new NativeArray<Color>(new[] { new Color(0, 0, 0), Color.white }, Allocator.Temp), _curFrame = 4 };
 job._isFloat = true;
@@ -133,9 +133,9 @@ job._isFloat = false;
 job.Execute(0);
 job._isColor = true;
 job.Execute(0);
-Say(12, "float " + job._flOutput + ", vector " + job._v3Output + ", colour " + job._colorOut);
+Say("myJobs", "float " + job._flOutput + ", vector " + job._v3Output + ", colour " + job._colorOut);
 
-// 13: an animated mask driven by the global iSlider.
+// An animated mask driven by the global iSlider.
 GameObject animated = new GameObject("animated");
 ((RectTransform)animated.transform).sizeDelta = new Vector2(100, 100);
 UIMeshRenderer animatedRenderer = animated.AddComponent<UIMeshRenderer>();
@@ -148,10 +148,10 @@ foreach (float frame in new[] { 0f, 5f, 10f, 20f })
     FsmVariables.GlobalVariables.GetFsmFloat("iSlider").Value = frame;
     Engine.Step();
     Engine.Step();
-    Say(13, "iSlider " + frame + ": " + string.Join(" ", animatedRenderer.vertices2D.Select(v => "(" + v.x + "," + v.y + ")")));
+    Say("maskControl", "iSlider " + frame + ": " + string.Join(" ", animatedRenderer.vertices2D.Select(v => "(" + v.x + "," + v.y + ")")));
 }
 
-// 14: save a template and upload it.
+// Save a template and upload it.
 GameObject saver = new GameObject("saver");
 Dropdown categories = saver.AddComponent<Dropdown>();
 categories.options.Add(new Dropdown.OptionData("Cars,12"));
@@ -169,10 +169,10 @@ Engine.Step();
 save.saveJsonnow();
 Engine.RunUntil(() => !save.progressObj.activeSelf, 1000);
 string upload = Directory.GetFiles(Path.Combine(data, "uploads")).Single();
-Say(14, "uploaded " + Path.GetFileName(upload) + ": " + File.ReadAllText(upload).Substring(0, 120) + "...");
-Say(14, "ToRGBHex(0.5, 1, 0) = " + save.ToRGBHex(new Color(0.5f, 1, 0)));
+Say("saveJson", "uploaded " + Path.GetFileName(upload) + ": " + File.ReadAllText(upload).Substring(0, 120) + "...");
+Say("saveJson", "ToRGBHex(0.5, 1, 0) = " + save.ToRGBHex(new Color(0.5f, 1, 0)));
 
-// 15: slide states.
+// Slide states.
 FsmVariables.GlobalVariables.GetFsmArray("listTexture").Values = new object[] { new Texture2D(1, 1), new Texture2D(1, 1), new Texture2D(1, 1) };
 FsmVariables.GlobalVariables.GetFsmFloat("fullTime").Value = 1;
 GameObject slides = new GameObject("slides");
@@ -193,15 +193,15 @@ foreach (int index in new[] { 2, 0, 3 })
 {
     state.doLoad(index);
     Engine.RunUntil(() => !state.progressing);
-    Say(15, "doLoad(" + index + "): first at " + items[0].transform.position);
+    Say("saveState", "doLoad(" + index + "): first at " + items[0].transform.position);
 }
 mainCamera.GetComponent<AudioSource>().clip = clip;
 mainCamera.GetComponent<AudioSource>().Play();
 state.recordNow();
 Engine.RunUntil(() => !mainCamera.GetComponent<AudioSource>().isPlaying);
-Say(15, "recorded: " + string.Join(" ", slides.GetComponent<PlayMakerFSM>().Fsm.Events) + "; first got " + string.Join(" ", items[0].GetComponent<PlayMakerFSM>().Fsm.Events));
+Say("saveState", "recorded: " + string.Join(" ", slides.GetComponent<PlayMakerFSM>().Fsm.Events) + "; first got " + string.Join(" ", items[0].GetComponent<PlayMakerFSM>().Fsm.Events));
 
-// 16: stop the coroutines of one component.
+// Stop the coroutines of one component.
 stopall stopper = new GameObject("stopper").AddComponent<stopall>();
 int[] counts = new int[2];
 stopper.StartCoroutine(Count(counts, 0));
@@ -209,12 +209,12 @@ player.AddComponent<stopall>().StartCoroutine(Count(counts, 1));
 stopper.stopNow();
 Engine.Step();
 Engine.Step();
-Say(16, "after stopNow: stopped one at " + counts[0] + ", other at " + counts[1]);
+Say("stopall", "after stopNow: stopped one at " + counts[0] + ", other at " + counts[1]);
 
-// 17: capture one frame of the main camera.
+// Capture one frame of the main camera.
 capture.captureNow();
 Engine.Step();
-Say(17, "captured " + capture.newTex.width + "x" + capture.newTex.height + " of " + capture.newTex.GetPixel(0, 0) + ", events " + string.Join(" ", mainCamera.GetComponent<PlayMakerFSM>().Fsm.Events));
+Say("takePicTex", "captured " + capture.newTex.width + "x" + capture.newTex.height + " of " + capture.newTex.GetPixel(0, 0) + ", events " + string.Join(" ", mainCamera.GetComponent<PlayMakerFSM>().Fsm.Events));
 
 T Enter<T>(T action) where T : FsmStateAction
 {
@@ -223,7 +223,7 @@ T Enter<T>(T action) where T : FsmStateAction
     return action;
 }
 
-static void Say(int job, string result) => Console.WriteLine("[job " + job + "] " + result);
+static void Say(string script, string result) => Console.WriteLine("[" + script + "] " + result);
 
 static string Describe(Mesh m) =>
     m.vertices.Length + " vertices, triangles " + string.Join(" ", m.triangles.Chunk(3).Select(t => "(" + string.Join(",", t) + ")"));
