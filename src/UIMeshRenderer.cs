@@ -58,12 +58,12 @@ public class UIMeshRenderer : MaskableGraphic
 		    // Four zero vertices and twelve zero indices give collapsed triangles, so nothing
 		    // shows.
 		    Vector3[] v3 = new Vector3[4];
-    		for (int i=0; i<4; i++) {
+    		for (int i=0; i<v3.Length; i++) {
 			    v3[i] = new Vector3(0,0,0);
 		    }
 
 		    int[] indices = new int[12];
-		    for (int i = 0; i < 12; i++) {
+		    for (int i = 0; i < indices.Length; i++) {
 		       indices[i] = 0;
 		    }
 		    try{
