@@ -112,15 +112,21 @@ public class CanvasJobsTests : SceneTest
         culture.NumberFormat.NumberGroupSeparator = ".";
         CultureInfo.CurrentCulture = culture;
 
-        control.readJs("{\"pt\":{\"k\":[{\"t\":0,\"s\":[{\"v\":[[0,0],[100,0],[100,100],[0,100]]}]},"
-            + "{\"t\":10,\"s\":[{\"v\":[[20.5,20.5],[79.5,20.5],[79.5,79.5],[20.5,79.5]]}],\"e\":[{\"v\":[[40,40],[60,40],[60,60],[40,60]]}]},{\"t\":20}]}}");
+        try
+        {
+            control.readJs("{\"pt\":{\"k\":[{\"t\":0,\"s\":[{\"v\":[[0,0],[100,0],[100,100],[0,100]]}]},"
+                + "{\"t\":10,\"s\":[{\"v\":[[20.5,20.5],[79.5,20.5],[79.5,79.5],[20.5,79.5]]}],\"e\":[{\"v\":[[40,40],[60,40],[60,60],[40,60]]}]},{\"t\":20}]}}");
 
-        Assert.Equal(Square(50), Drawn(0));
-        Assert.Equal(Square(39.75f), Drawn(5));
-        Assert.Equal(Square(29.5f), Drawn(10));
-        Assert.Equal(Square(10), Drawn(20));
-        Assert.Equal(Square(10), Drawn(25));
-        Assert.Equal(Square(50), Drawn(0));
-        CultureInfo.CurrentCulture = before;
+            Assert.Equal(Square(50), Drawn(0));
+            Assert.Equal(Square(39.75f), Drawn(5));
+            Assert.Equal(Square(29.5f), Drawn(10));
+            Assert.Equal(Square(10), Drawn(20));
+            Assert.Equal(Square(10), Drawn(25));
+            Assert.Equal(Square(50), Drawn(0));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = before;
+        }
     }
 }
